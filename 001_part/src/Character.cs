@@ -347,10 +347,10 @@ public class Character : MonoBehaviour
 				// first.
 				for ( int loop=0; loop<10; loop++ ) {
 					int	from = mRandom.Rand(4);
-					int	to   = mRandom.Rand(4);
+					int	to0  = mRandom.Rand(4);
 					int     work = dirList[from];
-					dirList[from] = dirList[to];
-					dirList[to] = work;
+					dirList[from] = dirList[to0];
+					dirList[to0] = work;
 				}
 				for ( int loop=0; loop<4; loop++ ) {
 					int	dir = dirList[loop];

@@ -1,0 +1,16 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Game
+{
+    public static partial class Scenes
+    {
+        static void GameMain()
+        {
+        }
+
+        static void RegisterGamePrefabs()
+        {
+        }
+    }
+}
