@@ -29,6 +29,11 @@ namespace Game
             Engine.RegisterScene("GameMain", GameMain);
             Engine.RegisterScene("Battle", Battle);
             Engine.RegisterPrefab("Objects/block", BlockPrefab);
+            for (int i = 0; i < Character.CharObjName.Length; i++)
+            {
+                Character.CharType type = (Character.CharType)i;
+                Engine.RegisterPrefab("Objects/" + Character.CharObjName[i], () => CharacterPrefab(type));
+            }
             RegisterMenuPrefabs();
             RegisterGamePrefabs();
             RegisterNetPrefabs();
@@ -91,6 +96,18 @@ namespace Game
             {
                 Ui.Image(broken.transform, "Image" + i, 0, 0, 40, 40);
             }
+            return go;
+        }
+
+        /// <summary>
+        /// A character of the given type, with its hurry mark.
+        /// </summary>
+        static GameObject CharacterPrefab(Character.CharType type)
+        {
+            GameObject go = Ui.Image(null, "Chara", 0, 0, 128, 128).gameObject;
+            go.AddComponent<Animator>();
+            go.AddComponent<Character>().mCharType = type;
+            Ui.Image(go.transform, "HurryImage", 40, 60, 48, 48);
             return go;
         }
     }

@@ -45,6 +45,10 @@ namespace UnityEngine
         /// </summary>
         public static void Reset()
         {
+            foreach (GameObject root in sRoots.ToArray())
+            {
+                DestroyNow(root);
+            }
             sRoots.Clear();
             sDestroyQueue.Clear();
             sScenes.Clear();
@@ -56,6 +60,7 @@ namespace UnityEngine
             Quit();
             QuitHook = null;
             Input.Reset();
+            Screen.Reset();
             PlayerPrefs.Reload();
         }
 

@@ -193,6 +193,11 @@ namespace UnityEngine
         static int sWidth;
         static int sHeight;
 
+        internal static void Reset()
+        {
+            sWidth = 0;
+        }
+
         static void Read()
         {
             if (sWidth > 0)
