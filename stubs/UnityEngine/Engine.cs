@@ -521,7 +521,7 @@ namespace UnityEngine
                 bool engine = t.Namespace != null && t.Namespace.StartsWith("UnityEngine");
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly || f.IsNotSerialized)
+                    if (f.IsInitOnly)
                     {
                         continue;
                     }
