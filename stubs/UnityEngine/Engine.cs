@@ -279,13 +279,13 @@ namespace UnityEngine
                 go.mDestroyed = true;
                 if (go.transform.mParent != null)
                 {
-                    go.transform.mParent.mChildren.Remove(go.transform);
+                    go.transform.mParent.mChildren.RemoveAll(t => ReferenceEquals(t, go.transform));
                 }
-                sRoots.Remove(go);
+                sRoots.RemoveAll(r => ReferenceEquals(r, go));
                 return;
             }
             DestroyComponent((Component)obj);
-            ((Component)obj).gameObject.mComponents.Remove((Component)obj);
+            ((Component)obj).gameObject.mComponents.RemoveAll(c => ReferenceEquals(c, obj));
         }
 
         static void DestroyComponent(Component c)

@@ -50,8 +50,7 @@ namespace UnityEngine
 
         public override bool Equals(object other)
         {
-            Object o = other as Object;
-            return o == null ? other == null && IsNull(this) : this == o;
+            return ReferenceEquals(this, other) || (other == null ? IsNull(this) : other is Object && this == (Object)other);
         }
 
         public override int GetHashCode()
