@@ -34,8 +34,7 @@ namespace Game.Tests
             GameRun.Start("ja-JP");
             GameRun.ToTitle();
             Assert.Equal(Localize.MessageJP[1], GameRun.TextOf("ButtonPlay/Text"));
-            Assert.True(Engine.FindAny("TitleImage2").activeSelf);
-            Assert.False(Engine.FindAny("TitleImage2en").activeSelf);
+            Assert.Equal(Localize.MessageJP[62], GameRun.TextOf("ButtonPolicy/Text"));
         }
     }
 }
