@@ -437,11 +437,6 @@ namespace UnityEngine
             mParent.mChildren.Remove(this);
             mParent.mChildren.Insert(Math.Max(0, Math.Min(index, mParent.mChildren.Count)), this);
         }
-
-        public int GetSiblingIndex()
-        {
-            return mParent == null ? 0 : mParent.mChildren.IndexOf(this);
-        }
     }
 
     public class RectTransform : Transform

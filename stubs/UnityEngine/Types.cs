@@ -116,7 +116,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random sRandom = new System.Random();
+        static readonly System.Random sRandom = new System.Random();
 
         /// <summary>
         /// The integer form excludes max.
@@ -132,11 +132,6 @@ namespace UnityEngine
         public static float Range(float min, float max)
         {
             return min + (float)sRandom.NextDouble() * (max - min);
-        }
-
-        public static void InitState(int seed)
-        {
-            sRandom = new System.Random(seed);
         }
     }
 
@@ -177,11 +172,6 @@ namespace UnityEngine
         public static float deltaTime
         {
             get { return 1f / 60f; }
-        }
-
-        public static int frameCount
-        {
-            get { return Engine.FrameCount; }
         }
     }
 
@@ -423,25 +413,16 @@ namespace UnityEngine
         public bool loop;
         public bool playOnAwake = true;
         public float pitch = 1f;
-        private bool mPlaying;
-
-        public bool isPlaying
-        {
-            get { return mPlaying; }
-        }
-
         public void Play()
         {
             if (clip != null)
             {
                 Output.Line("sound " + clip.name);
-                mPlaying = true;
             }
         }
 
         public void Stop()
         {
-            mPlaying = false;
         }
     }
 

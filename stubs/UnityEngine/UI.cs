@@ -163,9 +163,6 @@ namespace UnityEngine.UI
     public struct ColorBlock
     {
         public Color normalColor;
-        public Color highlightedColor;
-        public Color pressedColor;
-        public Color disabledColor;
     }
 
     public class Selectable : Behaviour
@@ -186,7 +183,6 @@ namespace UnityEngine.UI
 
     public class ToggleGroup : Behaviour
     {
-        public bool allowSwitchOff;
     }
 
     public class Toggle : Selectable
