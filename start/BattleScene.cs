@@ -44,14 +44,14 @@ namespace Game
             Ui.Image(setting.transform, "RaycastMask", 0, -105, 640, 590, true);
 
             Ui.Button(c, "ButtonStart", battle, "OnClickStartButton", 0, -450, 300, 80);
-            Ui.Button(c, "ButtonBack", battle, "OnClickBackButton", 0, -530, 200, 60).transform.Find("Text").GetComponent<Text>().text = "Back";
+            Ui.Label(Ui.Button(c, "ButtonBack", battle, "OnClickBackButton", 0, -530, 200, 60), "Back");
             Ui.Button(c, "ButtonNetComTest", battle, "OnClickNetComTest", 220, -530, 180, 60);
 
             // Last, so it covers the screen while open.
             Image dialog = Ui.Blocker(c, "Dialog");
             dialog.gameObject.AddComponent<Dialog>();
             Ui.Text(dialog.transform, "DialogText", string.Empty, 0, 80, 500, 200);
-            Ui.Button(dialog.transform, "ButtonOK", battle, "OnClickDialogButton", 0, -100, 200, 70).transform.Find("Text").GetComponent<Text>().text = "OK";
+            Ui.Label(Ui.Button(dialog.transform, "ButtonOK", battle, "OnClickDialogButton", 0, -100, 200, 70), "OK");
             EventSystemObject();
         }
 

@@ -55,15 +55,15 @@ namespace Game
                 Ui.Image(c, telop, 0, 0, 480, 140);
             }
             Ui.Text(c, "BonusText", string.Empty, 0, -120, 600, 60);
-            Ui.Button(c, "ButtonNext", main, "OnClickNextButton", 0, -250, 240, 80).transform.Find("Text").GetComponent<Text>().text = "NEXT";
-            Ui.Button(c, "ButtonReturn", main, "OnClickReturnButton", 0, -250, 240, 80).transform.Find("Text").GetComponent<Text>().text = "RETURN";
-            Ui.Button(c, "ButtonBack", main, "OnClickBackButton", 260, -556, 120, 24).transform.Find("Text").GetComponent<Text>().text = "BACK";
+            Ui.Label(Ui.Button(c, "ButtonNext", main, "OnClickNextButton", 0, -250, 240, 80), "NEXT");
+            Ui.Label(Ui.Button(c, "ButtonReturn", main, "OnClickReturnButton", 0, -250, 240, 80), "RETURN");
+            Ui.Label(Ui.Button(c, "ButtonBack", main, "OnClickBackButton", 260, -556, 120, 24), "BACK");
 
             Image dialog = Ui.Blocker(c, "Dialog");
             dialog.gameObject.AddComponent<Dialog>();
             Ui.Text(dialog.transform, "DialogText", string.Empty, 0, 40, 560, 200);
             Ui.Image(dialog.transform, "Icon", 0, 230, 160, 160);
-            Ui.Button(dialog.transform, "ButtonOK", main, "OnClickDialogButton", 0, -160, 200, 80).transform.Find("Text").GetComponent<Text>().text = "OK";
+            Ui.Label(Ui.Button(dialog.transform, "ButtonOK", main, "OnClickDialogButton", 0, -160, 200, 80), "OK");
 
             main.mFloor0 = floor0;
             main.mFloor1 = floor1;

@@ -16,7 +16,7 @@ namespace Game
             Button ending = Ui.Button(canvas.transform, "ButtonEnding", stage, "OnClickEndingButton", -150, -370, 260, 70);
             Ui.Image(ending.transform, "KeyIcon", 100, 0, 40, 40);
             Ui.Button(canvas.transform, "ButtonIntroduction", stage, "OnClickIntroductionButton", 150, -370, 260, 70);
-            Ui.Button(canvas.transform, "ButtonBack", stage, "OnClickBackButton", 0, -480, 200, 70).transform.Find("Text").GetComponent<Text>().text = "Back";
+            Ui.Label(Ui.Button(canvas.transform, "ButtonBack", stage, "OnClickBackButton", 0, -480, 200, 70), "Back");
             ScrollWindowHolders(canvas.transform);
             EventSystemObject();
         }
@@ -34,14 +34,14 @@ namespace Game
             Ui.Button(canvas.transform, "ButtonStoreReview", cfg, "OnClickStoreReviewButton", 0, -130, 400, 70);
             Ui.Button(canvas.transform, "ButtonOfficialPage", cfg, "OnClickOfficialPageButton", 0, -220, 400, 70);
             Ui.Text(canvas.transform, "TextPujia8", string.Empty, 0, -310);
-            Ui.Button(canvas.transform, "ButtonBack", cfg, "OnClickBackButton", 0, -480, 200, 70).transform.Find("Text").GetComponent<Text>().text = "Back";
+            Ui.Label(Ui.Button(canvas.transform, "ButtonBack", cfg, "OnClickBackButton", 0, -480, 200, 70), "Back");
 
             // Last, so it covers the screen while open.
             Image dialog = Ui.Blocker(canvas.transform, "Dialog");
             dialog.gameObject.AddComponent<Dialog>();
             Ui.Text(dialog.transform, "DialogText", string.Empty, 0, 80, 500, 200);
-            Ui.Button(dialog.transform, "ButtonYES", cfg, "OnClickDialogYESButton", -120, -100, 200, 70).transform.Find("Text").GetComponent<Text>().text = "YES";
-            Ui.Button(dialog.transform, "ButtonNO", cfg, "OnClickDialogNOButton", 120, -100, 200, 70).transform.Find("Text").GetComponent<Text>().text = "NO";
+            Ui.Label(Ui.Button(dialog.transform, "ButtonYES", cfg, "OnClickDialogYESButton", -120, -100, 200, 70), "YES");
+            Ui.Label(Ui.Button(dialog.transform, "ButtonNO", cfg, "OnClickDialogNOButton", 120, -100, 200, 70), "NO");
             EventSystemObject();
         }
 
@@ -68,10 +68,10 @@ namespace Game
             Ui.Text(canvas.transform, "Text2", string.Empty, 0, 380, 600, 60);
             Ui.Text(canvas.transform, "InputText", string.Empty, 0, 260, 400, 70);
             Ui.Node(canvas.transform, "KeyButtons", 0, 0, 0, 0);
-            Ui.Button(canvas.transform, "ButtonDelete", ns, "OnClickDeleteButton", -200, -300, 180, 70).transform.Find("Text").GetComponent<Text>().text = "Delete";
-            Ui.Button(canvas.transform, "ButtonSpace", ns, "OnClickSpaceButton", 0, -300, 180, 70).transform.Find("Text").GetComponent<Text>().text = "Space";
+            Ui.Label(Ui.Button(canvas.transform, "ButtonDelete", ns, "OnClickDeleteButton", -200, -300, 180, 70), "Delete");
+            Ui.Label(Ui.Button(canvas.transform, "ButtonSpace", ns, "OnClickSpaceButton", 0, -300, 180, 70), "Space");
             Ui.Button(canvas.transform, "ButtonAccept", ns, "OnClickAcceptButton", 200, -300, 180, 70);
-            Ui.Button(canvas.transform, "ButtonBack", ns, "OnClickBackButton", 0, -480, 200, 70).transform.Find("Text").GetComponent<Text>().text = "Back";
+            Ui.Label(Ui.Button(canvas.transform, "ButtonBack", ns, "OnClickBackButton", 0, -480, 200, 70), "Back");
             EventSystemObject();
         }
 
@@ -96,8 +96,8 @@ namespace Game
             Ui.Button(canvas.transform, "ButtonChar", intro, "OnClickCharaButton", -160, 0, 256, 256);
             Ui.Text(canvas.transform, "CharNameText", string.Empty, 150, 150, 300, 60);
             Ui.Text(canvas.transform, "CharIntroText", string.Empty, 150, -20, 300, 280);
-            Ui.Button(canvas.transform, "ButtonOK", intro, "OnClickOKButton", 0, -300, 200, 70).transform.Find("Text").GetComponent<Text>().text = "OK";
-            Ui.Button(canvas.transform, "ButtonBack", intro, "OnClickBackButton", 0, -480, 200, 70).transform.Find("Text").GetComponent<Text>().text = "Back";
+            Ui.Label(Ui.Button(canvas.transform, "ButtonOK", intro, "OnClickOKButton", 0, -300, 200, 70), "OK");
+            Ui.Label(Ui.Button(canvas.transform, "ButtonBack", intro, "OnClickBackButton", 0, -480, 200, 70), "Back");
             EventSystemObject();
         }
 
@@ -163,7 +163,7 @@ namespace Game
             Ui.Node(tutorial.transform, "RawImage9J", 0, -900, 500, 300).AddComponent<RawImage>();
             Ui.Node(tutorial.transform, "RawImage9E", 0, -900, 500, 300).AddComponent<RawImage>();
             Page(rect.transform, "Ending", "Text0", "Text1", "Text2", "Text3", "Text4", "Text5");
-            Ui.Button(go.transform, "OKButton", null, null, 0, -450, 200, 70).transform.Find("Text").GetComponent<Text>().text = "OK";
+            Ui.Label(Ui.Button(go.transform, "OKButton", null, null, 0, -450, 200, 70), "OK");
             return go;
         }
 

@@ -68,6 +68,14 @@ namespace Game
         }
 
         /// <summary>
+        /// Sets a button's fixed label, as the scene's art would show it.
+        /// </summary>
+        public static void Label(Button button, string text)
+        {
+            button.transform.Find("Text").GetComponent<Text>().text = text;
+        }
+
+        /// <summary>
         /// A toggle of a group with its child "Label", calling target.method(arg) on each change.
         /// </summary>
         public static Toggle Toggle(Transform parent, string name, ToggleGroup group, Object target, string method, int arg, float x, float y, float w = 160, float h = 60)
