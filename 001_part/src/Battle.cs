@@ -223,8 +223,9 @@ public class Battle : MonoBehaviour
                     int no;
                     if (int.TryParse(Network.Instance.GetReceivedData(), out no) && no >= 0 && no < mBlockButtons.Length)
                     {
-                        // Setting isOn here can fire the toggle's handler. The local index may
-                        // then update with no != mBlockButtonsNo, which could echo the value back.
+                        // The local index is set first, so the toggle's handler does not send
+                        // the received value back.
+                        mBlockButtonsNo = no;
                         mBlockButtons[no].GetComponent<Toggle>().isOn = true;
                     }
                 }
@@ -233,6 +234,7 @@ public class Battle : MonoBehaviour
                     int no;
                     if (int.TryParse(Network.Instance.GetReceivedData(), out no) && no >= 0 && no < mVictoryButtons.Length)
                     {
+                        mVictoryButtonsNo = no;
                         mVictoryButtons[no].GetComponent<Toggle>().isOn = true;
                     }
                 }
@@ -278,8 +280,15 @@ public class Battle : MonoBehaviour
                         if (Network.Instance.IsConnect() == true)
                         {
                             // Sends our name as soon as the link is up; the opponent's SNM moves
-                            // both sides into Setting.
+                            // both sides into Setting. Settings kept from an earlier opponent are
+                            // told too: the host's block size and victory, and each side's character.
                             Network.Instance.Send("SNM", Global.Instance.GetNetworkName());
+                            if (mIsServer)
+                            {
+                                Network.Instance.Send("BSB", string.Empty + mBlockButtonsNo);
+                                Network.Instance.Send("BSV", string.Empty + mVictoryButtonsNo);
+                            }
+                            Network.Instance.Send("BSC", string.Empty + mCharButtonsNo);
                             mStep = Step.WaitName;
                         }
                     }

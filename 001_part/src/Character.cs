@@ -423,9 +423,8 @@ public class Character : MonoBehaviour
 				}
 				if ( blockNear != null ) {
 					mTgtBlock = blockNear;
-					// The axis test is inverted relative to the larger offset, so the facing
-					// direction follows the smaller-offset axis.
-					if ( Mathf.Abs(mTgtBlock.X - bx) < Mathf.Abs(mTgtBlock.Y - by) ) {
+					// The character faces along the larger offset.
+					if ( Mathf.Abs(mTgtBlock.X - bx) > Mathf.Abs(mTgtBlock.Y - by) ) {
 						mDir = (mTgtBlock.X < bx) ? 2 : 3;
 					} else {
 						mDir = (mTgtBlock.Y < by) ? 1 : 0;
@@ -476,10 +475,9 @@ public class Character : MonoBehaviour
 				}
 			} else {
 				Vector2 to2 = to.normalized * CHARACTER_SPEED*Global.FpsRate();
-				// The look-ahead uses the full remaining vector, so it tests the target's own cell
-				// rather than the cell one step ahead.
-				int	bx2 = mParent.Pos2BlockX ( mPos.x+to.x, mParent.IsReverse() );
-				int	by2 = mParent.Pos2BlockY ( mPos.y+to.y, mParent.IsReverse() );
+				// The look-ahead tests the cell one step ahead, so the run stops at a hole.
+				int	bx2 = mParent.Pos2BlockX ( mPos.x+to2.x, mParent.IsReverse() );
+				int	by2 = mParent.Pos2BlockY ( mPos.y+to2.y, mParent.IsReverse() );
 				Block	bw = mParent.GetBlock ( bx2, by2 );
 				if ( bw == null || bw.IsNone() || bw.IsIdle() == false ) {
 		    				mTime = 0.0f;

@@ -99,5 +99,34 @@ namespace Game.Tests
             Assert.Equal("...BGBGB", Row(f0, 8));
             Assert.Contains("sound Hit", Output.Lines);
         }
+
+        [Fact]
+        public void TheCharacterJumpsFacingItsTargetAndStopsItsRunAtAHole()
+        {
+            Floor f0 = Quiet();
+            Character c = f0.GetCharacter();
+            int h = f0.GetHeight();
+            // On an empty floor, which with victory -1 does not run out, the character has nowhere
+            // to go; then it is put on an empty cell with the nearest block two columns right and
+            // one row down.
+            Global.SettingVictory = -1;
+            Lay(f0, "........");
+            GameRun.Run("wait 120");
+            c.SetPos(f0.GetBlock(0, h - 3).GetPos());
+            Lay(f0, "........", "..R.....", "..G.....");
+            GameRun.Run("wait 1");
+            Assert.Equal("JumpRight", c.GetComponent<Animator>().State);
+
+            // A run along the bottom row stops where the next cell is cleared, and jumps over it.
+            Lay(f0, "........");
+            GameRun.Run("wait 120");
+            c.SetPos(f0.GetBlock(0, h - 1).GetPos());
+            Lay(f0, "RGBRGBRG");
+            GameRun.Run("wait 1");
+            Assert.Equal("RunRight", c.GetComponent<Animator>().State);
+            Lay(f0, "R.BRGBRG");
+            GameRun.Run("wait 30");
+            Assert.Equal("JumpRight", c.GetComponent<Animator>().State);
+        }
     }
 }

@@ -120,6 +120,28 @@ namespace Game.Tests
                 client.Read();
                 Until(host, "NameText2: BOB", client, "NameText2: ALICE");
 
+                // Two quick taps end on the last in both copies: the client shows the first and
+                // does not send it back over the second.
+                host.Send("click ToggleBlockSize/Toggle0", "wait 1");
+                host.Read();
+                client.Send("wait 6");
+                client.Read();
+                host.Send("click ToggleBlockSize/Toggle2", "click CharButton1", "wait 6", "show ToggleBlockSize/Toggle2");
+                client.Send("wait 6", "show ToggleBlockSize/Toggle2");
+                Assert.Contains(host.Read(), l => l.EndsWith("Toggle2: at (500, 363) on"));
+                Assert.Contains(client.Read(), l => l.EndsWith("Toggle2: at (500, 363) on"));
+
+                // After a reconnect the host's kept block size and character are told to the new
+                // opponent.
+                client.Send("click ButtonBack");
+                client.Read();
+                Until(host, "Connection disconnected", client, "scene Title");
+                host.Send("click ButtonOK", "wait 5", "click ButtonMakeRoom");
+                client.Send("wait 30", "click ButtonVS", "wait 30", "click ButtonFindRoom");
+                host.Read();
+                client.Read();
+                Until(host, "NameText2: BOB", client, "NameText2: ALICE");
+
                 client.Send("click ToggleVictory/Toggle2", "click ButtonStart", "click ToggleVictory/Toggle0");
                 Assert.Contains("refused ToggleVictory/Toggle0: covered by Canvas/BattleSetting/RaycastMask", client.Read());
                 host.Send("click ButtonStart");
@@ -134,6 +156,8 @@ namespace Game.Tests
                 string[] floor = hostLines.SkipWhile(l => !l.StartsWith("show")).ToArray();
                 Assert.True(floor.Length > 10);
                 Assert.Equal(floor, clientLines.SkipWhile(l => !l.StartsWith("show")));
+                client.Send("show Floor1/CharaBase");
+                Assert.Contains(client.Read(), l => l.Contains("CharaSiropochi"));
             }
         }
 
