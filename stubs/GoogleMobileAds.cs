@@ -10,7 +10,6 @@ namespace GoogleMobileAds.Api
 {
     public enum AdPosition
     {
-        Top,
         Bottom,
     }
 

@@ -28,7 +28,6 @@ namespace UnityEngine
 
         internal static bool BuildingPrefab { get; private set; }
         internal static string ActiveSceneName { get; private set; }
-        public static int FrameCount { get; private set; }
 
         public static void RegisterScene(string name, Action build)
         {
@@ -443,7 +442,6 @@ namespace UnityEngine
                 sPendingScene = null;
                 LoadSceneNow(name);
             }
-            FrameCount++;
         }
 
         // ---- instantiate ----

@@ -102,10 +102,6 @@ namespace UnityEngine
             return (T)FindObjectOfType(typeof(T));
         }
 
-        public override string ToString()
-        {
-            return name;
-        }
     }
 
     public class Component : Object
@@ -173,10 +169,6 @@ namespace UnityEngine
         internal bool mIsAsset;
         internal string mScene;
         private readonly RectTransform mTransform;
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name)
         {
@@ -288,7 +280,6 @@ namespace UnityEngine
         public Transform parent
         {
             get { return mParent; }
-            set { SetParent(value); }
         }
 
         public Vector3 localPosition

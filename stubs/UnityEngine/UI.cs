@@ -19,7 +19,6 @@ namespace UnityEngine
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     public abstract class UnityEventBase
     {
@@ -101,20 +100,9 @@ namespace UnityEngine.Events
 
     public class UnityEvent<T0> : UnityEventBase
     {
-        private readonly List<UnityAction<T0>> mCalls = new List<UnityAction<T0>>();
-
-        public void AddListener(UnityAction<T0> call)
-        {
-            mCalls.Add(call);
-        }
-
         public void Invoke(T0 arg0)
         {
             InvokePersistent(arg0, true);
-            foreach (UnityAction<T0> a in mCalls.ToArray())
-            {
-                a(arg0);
-            }
         }
     }
 }
@@ -152,7 +140,6 @@ namespace UnityEngine.UI
 
     public class RawImage : Graphic
     {
-        public Texture texture;
     }
 
     public class Text : Graphic
@@ -229,11 +216,8 @@ namespace UnityEngine.EventSystems
 {
     public enum EventTriggerType
     {
-        PointerEnter,
-        PointerExit,
         PointerDown,
         PointerUp,
-        PointerClick,
     }
 
     public class BaseEventData
@@ -277,7 +261,6 @@ namespace UnityEngine.EventSystems
     {
         static EventTrigger sPressed;
         static Selectable sPressedSelectable;
-        private GameObject mSelected;
 
         public static EventSystem current
         {
@@ -286,7 +269,6 @@ namespace UnityEngine.EventSystems
 
         public void SetSelectedGameObject(GameObject selected)
         {
-            mSelected = selected;
         }
 
         /// <summary>

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class BootTest
+    public class BootTest : GameTest
     {
         [Fact]
         public void BootWaitsForTheFailedBannerThenFadesToTitle()
@@ -26,15 +26,6 @@ namespace Game.Tests
             Vector3 first = Engine.FindAny("DemoBlocks").transform.GetChild(0).position;
             Engine.RunFrames(10);
             Assert.NotEqual(first.y, Engine.FindAny("DemoBlocks").transform.GetChild(0).position.y);
-        }
-
-        [Fact]
-        public void TitleLabelsFollowTheLanguage()
-        {
-            GameRun.Start("ja-JP");
-            GameRun.ToTitle();
-            Assert.Equal(Localize.MessageJP[1], GameRun.TextOf("ButtonPlay/Text"));
-            Assert.Equal(Localize.MessageJP[62], GameRun.TextOf("ButtonPolicy/Text"));
         }
     }
 }

@@ -10,7 +10,7 @@ namespace Game.Tests
     /// The floor rules a match rests on, on laid-out floors of stage 1-1 with victory 0, so that no
     /// floor runs out. The computer is stopped unless the test is about it.
     /// </summary>
-    public class FloorTests
+    public class FloorTests : GameTest
     {
         static Floor Quiet(bool com = false)
         {

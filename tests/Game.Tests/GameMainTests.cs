@@ -9,7 +9,7 @@ namespace Game.Tests
     /// <summary>
     /// Matches against the computer, opened from StageSelect and played with the pointer.
     /// </summary>
-    public class GameMainTests
+    public class GameMainTests : GameTest
     {
         internal static GameMain Main
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -12,10 +13,16 @@ namespace Game.Tests
     /// </summary>
     public static class GameRun
     {
+        static readonly List<string> sSaves = new List<string>();
+
         public static string Start(string culture = "en-US", string prefs = null)
         {
             CultureInfo.CurrentUICulture = new CultureInfo(culture);
-            prefs = prefs ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N") + ".json");
+            if (prefs == null)
+            {
+                prefs = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N") + ".json");
+                sSaves.Add(prefs);
+            }
             Environment.SetEnvironmentVariable("PREFS_FILE", prefs);
             Engine.Reset();
             Output.Writer = TextWriter.Null;
@@ -54,6 +61,29 @@ namespace Game.Tests
         public static string TextOf(string name)
         {
             return Engine.FindAny(name).GetComponent<UnityEngine.UI.Text>().text;
+        }
+
+        /// <summary>
+        /// Deletes the save files that Start made.
+        /// </summary>
+        public static void DeleteSaves()
+        {
+            foreach (string prefs in sSaves)
+            {
+                File.Delete(prefs);
+            }
+            sSaves.Clear();
+        }
+    }
+
+    /// <summary>
+    /// A test that runs the game in this process: its save files go when it is done.
+    /// </summary>
+    public abstract class GameTest : IDisposable
+    {
+        public void Dispose()
+        {
+            GameRun.DeleteSaves();
         }
     }
 }

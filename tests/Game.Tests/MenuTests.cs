@@ -9,7 +9,7 @@ namespace Game.Tests
     /// The menu screens: Title, StageSelect, Ending, Introduction, Config and NameSetting, tapped
     /// through the start's commands.
     /// </summary>
-    public class MenuTests
+    public class MenuTests : GameTest
     {
         /// <summary>
         /// Taps a button that must take the tap, then lets the fade finish; returns what was printed.
@@ -63,6 +63,8 @@ namespace Game.Tests
         public void TitlePolicyAndPicturesFollowTheLanguage()
         {
             ToTitle("ja-JP");
+            Assert.Equal(Localize.MessageJP[1], GameRun.TextOf("ButtonPlay/Text"));
+            Assert.Equal(Localize.MessageJP[62], GameRun.TextOf("ButtonPolicy/Text"));
             Assert.Contains("url " + Global.URLPolicyAndJP, GameRun.Lines("click ButtonPolicy"));
             Go("ButtonPlay");
             Go("ButtonTutorial");

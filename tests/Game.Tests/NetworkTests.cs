@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class NetworkTests
+    public class NetworkTests : GameTest
     {
         const string End = "show END: not found or not active";
 
