@@ -192,7 +192,7 @@ public class Battle : MonoBehaviour
     {
         // Losing the connection in any step after connecting shows the disconnect dialog.
         // Step.Disconnect then does nothing until the dialog button resets to Idle.
-        if (mStep == Step.WaitName || mStep == Step.Setting || mStep == Step.WaitOpponent)
+        if (mStep == Step.WaitName || mStep == Step.Setting || mStep == Step.WaitOpponent || mStep == Step.Next)
         {
             bool flg = false;
             if (Network.Instance == null)

@@ -21,14 +21,14 @@ public class BlockRect : MonoBehaviour
     {
         //イベントの初期化
         mRectTransform = GetComponent<RectTransform>();
+        // The size starts at 1 here, before any caller's SetSize, so Active shows the frame that
+        // was laid out.
+        mSize = 1;
     }
 
     // Use this for initialization
     void Start()
     {
-        // The size is reset to 1 here. A SetSize made before Start keeps its image positions, but
-        // Active then shows the 64 frame.
-        mSize = 1;
         SetBlockSize( Global.BlockSizeW, Global.BlockSizeH  );
         // Put last among the siblings so it draws on top of the blocks.
         this.transform.SetAsLastSibling();

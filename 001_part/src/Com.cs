@@ -411,8 +411,8 @@ public class Com : MonoBehaviour {
 				mBlocks[x+y*mWidth] = enemy.GetBlock( x, y).GetBlockType();
 				//自分のブロックが乗る場所に、凍っててブロックが無かったら駄目
 				if( x == x0 && y > 0 ){
-					if( enemy.GetBlock( x, y).IsNone()
-					   && !enemy.GetBlock( x, y-1).IsIdle() ){
+					if( enemy.GetBlock( x, y-1).IsNone()
+					   && !enemy.GetBlock( x, y).IsIdle() ){
 						return 0;
 					}
 				}

@@ -1340,13 +1340,11 @@ public class Floor : MonoBehaviour
 						if (!GetBlock(i, j).IsNone()) {
 							mActiveNum++;
 							// A filled block with an empty cell below it sends the machine to
-							// DropCheck; the break leaves only the inner loop, so the scan still
-							// counts the remaining blocks.
+							// DropCheck; the scan goes on, so every remaining block is counted.
 							if (j < mHeight - 1) {
 								if (GetBlock(i, j + 1).IsNone()) {
 									mStep1 = Step1.DropCheck;
 									mTime = 0;
-									break;
 								}
 							}
 						}

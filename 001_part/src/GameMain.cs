@@ -332,7 +332,7 @@ public class GameMain : MonoBehaviour
 				mNextScene = string.Empty;
 				return;
 			}
-			if(mAdMobInterstitial._error){
+			if(mAdMobInterstitial._error && mNextScene != string.Empty){
 				SingletonMonoBehaviour<FadeManager>.Instance.LoadLevel(mNextScene, Global.FADE_TIME);
 				mNextScene = string.Empty;
 				return;

@@ -40,16 +40,16 @@ public class Xorshift
     }
     
     /// <summary>
-    /// n must be positive. Negative values are made positive before the modulo, but int.MinValue
-    /// stays negative, so the result can be below zero.
+    /// n must be positive. Negative values are made positive before the modulo, in a long so that
+    /// int.MinValue does too, so the result is never below zero.
     /// </summary>
     public int Rand(int n)
     {
-        int ret = (int)Rand();
+        long ret = (int)Rand();
         if (ret < 0)
         {
             ret = -ret;
         }
-        return ret % n;
+        return (int)(ret % n);
     }
 }

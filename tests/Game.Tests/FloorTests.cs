@@ -52,6 +52,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARowWithAGapBelowIsCountedWholeAndDoesNotEndTheMatch()
+        {
+            Floor f0 = Quiet();
+            Global.SettingVictory = 2;
+            Lay(f0, "RGB.....", "........");
+            GameRun.Run("wait 1");
+            Assert.Equal("01", GameRun.TextOf("GaugeText0"));
+            GameRun.Run("wait 30");
+            Assert.False(Main.IsGameOver());
+            Assert.Equal("RGB.....", Row(f0, f0.GetHeight() - 1));
+        }
+
+        [Fact]
         public void AClearDropsTheBlocksAboveIntoAChainScoredByChainOnTheComputersFloor()
         {
             Quiet();
