@@ -253,8 +253,9 @@ public class FloatBlock : MonoBehaviour
         // 書き込むのはネット対戦中の送信側
         if (IsNetSender())
         {
-            // 時間切れ送信. A fix sends the final position first, so the receiver places the piece
-            // where the sender placed it.
+            // 時間切れ送信
+            // A fix also sends the final position first, so the receiver places the piece where
+            // the sender placed it.
             if (mNetSendTime >= 3 || isNoAnp)
             {
                 SingletonMonoBehaviour<Network>.Instance.Send("GFD", "" + mPos.x.ToString(CultureInfo.InvariantCulture) + "," + mPos.y.ToString(CultureInfo.InvariantCulture));
