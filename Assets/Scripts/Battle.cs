@@ -113,25 +113,25 @@ public class Battle : MonoBehaviour
         mNameText1.text = Global.Instance.GetNetworkName();
         mNameText2.text = string.Empty;
         mMessageText.text = string.Empty;
-        mCanvas.transform.Find("Text").GetComponent<Text>().text = Global.GetMessage(5);
-        mCanvas.transform.Find("Text2").GetComponent<Text>().text = Global.GetMessage(15);
-        mButtonMakeRoom.transform.Find("Text").GetComponent<Text>().text = Global.GetMessage(17);
-        mButtonFindRoom.transform.Find("Text").GetComponent<Text>().text = Global.GetMessage(18);
-        mButtonCancel.transform.Find("Text").GetComponent<Text>().text = Global.GetMessage(25);
-        mButtonStart.transform.Find("Text").GetComponent<Text>().text = Global.GetMessage(24);
+        mCanvas.transform.Find("Text").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.BattleTitle);
+        mCanvas.transform.Find("Text2").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.BattleWiFi);
+        mButtonMakeRoom.transform.Find("Text").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.BattleMakeRoom);
+        mButtonFindRoom.transform.Find("Text").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.BattleFindRoom);
+        mButtonCancel.transform.Find("Text").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.Cancel);
+        mButtonStart.transform.Find("Text").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.Start);
 
-        mBattleSetting.transform.Find("SelectCharacter").Find("Text").GetComponent<Text>().text = Global.GetMessage(26);
-        mBattleSetting.transform.Find("ToggleBlockSize").Find("Text").GetComponent<Text>().text = Global.GetMessage(28);
-        mBattleSetting.transform.Find("ToggleBlockSize").Find("Toggle0").Find("Label").GetComponent<Text>().text = Global.GetMessage(29);
-        mBattleSetting.transform.Find("ToggleBlockSize").Find("Toggle1").Find("Label").GetComponent<Text>().text = Global.GetMessage(30);
-        mBattleSetting.transform.Find("ToggleBlockSize").Find("Toggle2").Find("Label").GetComponent<Text>().text = Global.GetMessage(31);
-        mBattleSetting.transform.Find("ToggleVictory").Find("Text").GetComponent<Text>().text = Global.GetMessage(32);
+        mBattleSetting.transform.Find("SelectCharacter").Find("Text").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.Character);
+        mBattleSetting.transform.Find("ToggleBlockSize").Find("Text").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.BlockSize);
+        mBattleSetting.transform.Find("ToggleBlockSize").Find("Toggle0").Find("Label").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.Large);
+        mBattleSetting.transform.Find("ToggleBlockSize").Find("Toggle1").Find("Label").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.Medium);
+        mBattleSetting.transform.Find("ToggleBlockSize").Find("Toggle2").Find("Label").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.Small);
+        mBattleSetting.transform.Find("ToggleVictory").Find("Text").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.VictoryCondition);
 
-        MESSAGE_WAIT_SERVER = Global.GetMessage(19);
-        MESSAGE_WAIT_CLIENT = Global.GetMessage(20);
-        MESSAGE_BATTLE_SETTING = Global.GetMessage(21);
-        MESSAGE_WAIT_OPPONENT = Global.GetMessage(22);
-        MESSAGE_DISCONNECT = Global.GetMessage(23);
+        MESSAGE_WAIT_SERVER = Global.GetMessage((int)Localize.Message.WaitServer);
+        MESSAGE_WAIT_CLIENT = Global.GetMessage((int)Localize.Message.WaitClient);
+        MESSAGE_BATTLE_SETTING = Global.GetMessage((int)Localize.Message.BattleSetting);
+        MESSAGE_WAIT_OPPONENT = Global.GetMessage((int)Localize.Message.WaitOpponent);
+        MESSAGE_DISCONNECT = Global.GetMessage((int)Localize.Message.Disconnect);
 
         // キャラ選択
         mCharButtonsNo = 0;
@@ -153,7 +153,7 @@ public class Battle : MonoBehaviour
                                                   no < 4 ? -180 : -70,
                                                   0);
             button.SetFrameActive(false);
-            button.SetNameText(Global.GetMessage(36 + no));
+            button.SetNameText(Global.GetMessage((int)Localize.Message.NameShiba + no));
             button.SetText(string.Empty);
             button.transform.Find("Back").gameObject.SetActive(false);
             if (Global.Instance.GetCharaOpen((Character.CharType)no) == true)

@@ -36,24 +36,24 @@ public class Config : MonoBehaviour
     void Start () 
     {
         Text text = mCanvas.transform.Find("Text").GetComponent<Text> ();
-        text.text = Global.GetMessage (6);
+        text.text = Global.GetMessage ((int)Localize.Message.ConfigTitle);
 
         Text nameSettingText = mCanvas.transform.Find ("ButtonNameSetting").transform.Find ("Text").GetComponent<Text>();
-        nameSettingText.text = Global.GetMessage (33);
+        nameSettingText.text = Global.GetMessage ((int)Localize.Message.ButtonNameSetting);
 
         Text resetBestText = mCanvas.transform.Find ("ButtonResetBest").transform.Find ("Text").GetComponent<Text>();
-        resetBestText.text = Global.GetMessage (34);
+        resetBestText.text = Global.GetMessage ((int)Localize.Message.ButtonResetBest);
 
         Text storeText = mCanvas.transform.Find ("ButtonStoreReview").transform.Find ("Text").GetComponent<Text>();
-        storeText.text = Global.GetMessage (83);
+        storeText.text = Global.GetMessage ((int)Localize.Message.StoreReview);
 
         Text siteText = mCanvas.transform.Find ("ButtonOfficialPage").transform.Find ("Text").GetComponent<Text>();
-        siteText.text = Global.GetMessage (84);
+        siteText.text = Global.GetMessage ((int)Localize.Message.OfficialPage);
 
         Text pujia8Text = mCanvas.transform.Find("TextPujia8").GetComponent<Text>();
-        pujia8Text.text = Global.GetMessage (85);
+        pujia8Text.text = Global.GetMessage ((int)Localize.Message.Dornerex);
 
-        MESSAGE_DIALOG_RESETBEST = Global.GetMessage(35);
+        MESSAGE_DIALOG_RESETBEST = Global.GetMessage((int)Localize.Message.ResetBest);
 
         // The saved BGM and SE choices are used directly as indexes into the two-element button
         // arrays, so a stored value outside 0..1 throws here.

@@ -72,22 +72,22 @@ public class Ending : MonoBehaviour
         }
 
         Text text0 = mEnding.transform.Find ("Text0").GetComponent<Text>();
-        text0.text = Global.GetMessage (12);
+        text0.text = Global.GetMessage ((int)Localize.Message.Ending);
 
         Text text1 = mEnding.transform.Find ("Text1").GetComponent<Text>();
-        text1.text = Global.GetMessage (47);
+        text1.text = Global.GetMessage ((int)Localize.Message.Ending1);
 
         Text text2 = mEnding.transform.Find ("Text2").GetComponent<Text>();
-        text2.text = Global.GetMessage (48);
+        text2.text = Global.GetMessage ((int)Localize.Message.Ending2);
 
         Text text3 = mEnding.transform.Find ("Text3").GetComponent<Text>();
-        text3.text = Global.GetMessage (49);
+        text3.text = Global.GetMessage ((int)Localize.Message.Ending3);
 
         Text text4 = mEnding.transform.Find ("Text4").GetComponent<Text>();
-        text4.text = Global.GetMessage (50);
+        text4.text = Global.GetMessage ((int)Localize.Message.Ending4);
 
         Text text5 = mEnding.transform.Find ("Text5").GetComponent<Text>();
-        text5.text = Global.GetMessage (51);
+        text5.text = Global.GetMessage ((int)Localize.Message.Ending5);
 
         mOKButton = mScrollWindow.transform.Find("OKButton").gameObject;
         mOKButton.GetComponent<Button> ().onClick.AddListener (() => {

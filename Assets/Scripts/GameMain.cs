@@ -193,10 +193,10 @@ public class GameMain : MonoBehaviour
 			mVSText.text = string.Empty + SingletonMonoBehaviour<Global> .Instance.GetNetworkName () + "    VS    " + Global.OpponentName;
 		}
 
-		MESSAGE_VICTORY_1 = Global.GetMessage (13);
-		MESSAGE_VICTORY_2 = Global.GetMessage (14);
+		MESSAGE_VICTORY_1 = Global.GetMessage ((int)Localize.Message.Victory1);
+		MESSAGE_VICTORY_2 = Global.GetMessage ((int)Localize.Message.Victory2);
 
-		MESSAGE_DISCONNECT = Global.GetMessage (23);
+		MESSAGE_DISCONNECT = Global.GetMessage ((int)Localize.Message.Disconnect);
 
 		mVictoryText.text = MESSAGE_VICTORY_1 + Global.SettingVictory + MESSAGE_VICTORY_2;
 
@@ -649,14 +649,14 @@ public class GameMain : MonoBehaviour
 			SingletonMonoBehaviour<FadeManager>.Instance.LoadLevel("Ending", Global.FADE_TIME);
 		} else {
 			if (mCharAdd) {
-				// The new character number is stage/3+1. Its name message sits at 36+charno.
+				// The new character number is stage/3+1. Its name message is NameShiba+charno.
 				int charno = stageno / 3 + 1;
 
 				mDialog.gameObject.SetActive(true);
 				mDialog.SetImageType(charno);
-				MESSAGE_CHARADD = Global.GetMessage(60);
-				MESSAGE_CHARADD += Global.GetMessage(36+charno);
-				MESSAGE_CHARADD += Global.GetMessage(61);
+				MESSAGE_CHARADD = Global.GetMessage((int)Localize.Message.AddChar1);
+				MESSAGE_CHARADD += Global.GetMessage((int)Localize.Message.NameShiba+charno);
+				MESSAGE_CHARADD += Global.GetMessage((int)Localize.Message.AddChar2);
 				mDialog.SetText(MESSAGE_CHARADD);
 
 				mStep = Step.CharAdd;

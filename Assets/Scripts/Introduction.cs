@@ -51,7 +51,7 @@ public class Introduction : MonoBehaviour
     void Start () 
     {
         Text text = mCanvas.transform.Find("Text").GetComponent<Text> ();
-        text.text = Global.GetMessage (75);
+        text.text = Global.GetMessage ((int)Localize.Message.Intro);
 
         // Seven buttons, one per character type; the index is also the message offset and the
         // character type.
@@ -64,7 +64,7 @@ public class Introduction : MonoBehaviour
                 (i - 5) * 150.0f,
                 i < 4 ? -140.0f : 0.0f, 0.0f);
             charBtnObj.SetFrameActive (false);
-            charBtnObj.SetNameText (Global.GetMessage (36+i));
+            charBtnObj.SetNameText (Global.GetMessage ((int)Localize.Message.NameShiba+i));
             charBtnObj.SetText (string.Empty);
             charBtnObj.transform.Find("Back").gameObject.SetActive(true);
 
@@ -132,9 +132,9 @@ public class Introduction : MonoBehaviour
         RectTransform charaT = mCharacter.GetComponent<RectTransform>();
         charaT.sizeDelta = new Vector2 (256.0f, 256.0f);
 
-        mCharNameText.text = Global.GetMessage (36 + no);
-        // Name and intro messages start at 36 and 76 respectively, indexed by character number.
-        mCharIntroText.text = Global.GetMessage (76 + no);
+        mCharNameText.text = Global.GetMessage ((int)Localize.Message.NameShiba + no);
+        // Name and intro messages start at NameShiba and Intro1, indexed by character number.
+        mCharIntroText.text = Global.GetMessage ((int)Localize.Message.Intro1 + no);
 
         mAnimNum = 0;
         chara.AnimPlay ((Character.AnimType)mAnimNum);

@@ -54,12 +54,12 @@ public class NameSetting : MonoBehaviour
     void Start () 
     {
         Text text = mCanvas.transform.Find("Text").GetComponent<Text> ();
-        text.text = Global.GetMessage (7);
+        text.text = Global.GetMessage ((int)Localize.Message.NameSettingTitle);
         Text text2 = mCanvas.transform.Find("Text2").GetComponent<Text> ();
-        text2.text = Global.GetMessage (16);
+        text2.text = Global.GetMessage ((int)Localize.Message.NameSettingInput);
 
         Text accText = mButtonAccept.transform.Find ("Text").GetComponent<Text> ();
-        accText.text = Global.GetMessage (27);
+        accText.text = Global.GetMessage ((int)Localize.Message.Accept);
 
         int no = 0;
         for (int i = 0; i < 4; i++) {

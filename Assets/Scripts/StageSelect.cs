@@ -79,27 +79,27 @@ public class StageSelect : MonoBehaviour
 			AdMobBanner.Instance.bannerView.Show();
 		}
 
-		mCanvas.transform.Find("Text").GetComponent<Text>().text = Global.GetMessage(4);
-		GameObject.Find("ButtonStory").transform.Find("Text").GetComponent<Text>().text = Global.GetMessage(8);
-		GameObject.Find("ButtonTutorial").transform.Find("Text").GetComponent<Text>().text = Global.GetMessage(9);
-		mCanvas.transform.Find("ButtonEnding").transform.Find("Text").GetComponent<Text>().text = Global.GetMessage(12);
-		mCanvas.transform.Find("ButtonIntroduction").transform.Find("Text").GetComponent<Text>().text = Global.GetMessage(75);
+		mCanvas.transform.Find("Text").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.StageSelectTitle);
+		GameObject.Find("ButtonStory").transform.Find("Text").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.Story);
+		GameObject.Find("ButtonTutorial").transform.Find("Text").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.Tutorial);
+		mCanvas.transform.Find("ButtonEnding").transform.Find("Text").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.Ending);
+		mCanvas.transform.Find("ButtonIntroduction").transform.Find("Text").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.Intro);
 
-		mStory.transform.Find("Text0").GetComponent<Text>().text = Global.GetMessage(8);
-		mStory.transform.Find("Text1").GetComponent<Text>().text = Global.GetMessage(43);
-		mStory.transform.Find("Text2").GetComponent<Text>().text = Global.GetMessage(44);
-		mStory.transform.Find("Text3").GetComponent<Text>().text = Global.GetMessage(45);
-		mStory.transform.Find("Text4").GetComponent<Text>().text = Global.GetMessage(46);
-		mTutorial.transform.Find("Text0").GetComponent<Text>().text = Global.GetMessage(10);
-		mTutorial.transform.Find("Text1").GetComponent<Text>().text = Global.GetMessage(52);
-		mTutorial.transform.Find("Text2").GetComponent<Text>().text = Global.GetMessage(53);
-		mTutorial.transform.Find("Text3").GetComponent<Text>().text = Global.GetMessage(54);
-		mTutorial.transform.Find("Text4").GetComponent<Text>().text = Global.GetMessage(55);
-		mTutorial.transform.Find("Text5").GetComponent<Text>().text = Global.GetMessage(56);
-		mTutorial.transform.Find("Text6").GetComponent<Text>().text = Global.GetMessage(57);
-		mTutorial.transform.Find("Text8").GetComponent<Text>().text = Global.GetMessage(58);
-		mTutorial.transform.Find("Text9A").GetComponent<Text>().text = Global.GetMessage(11);
-		mTutorial.transform.Find("Text9B").GetComponent<Text>().text = Global.GetMessage(59);
+		mStory.transform.Find("Text0").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.Story);
+		mStory.transform.Find("Text1").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.Story1);
+		mStory.transform.Find("Text2").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.Story2);
+		mStory.transform.Find("Text3").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.Story3);
+		mStory.transform.Find("Text4").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.Story4);
+		mTutorial.transform.Find("Text0").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.Instruction);
+		mTutorial.transform.Find("Text1").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.Tutorial1);
+		mTutorial.transform.Find("Text2").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.Tutorial2);
+		mTutorial.transform.Find("Text3").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.Tutorial3);
+		mTutorial.transform.Find("Text4").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.Tutorial4);
+		mTutorial.transform.Find("Text5").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.Tutorial5);
+		mTutorial.transform.Find("Text6").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.Tutorial6);
+		mTutorial.transform.Find("Text8").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.Tutorial8);
+		mTutorial.transform.Find("Text9A").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.ScreenInstruction);
+		mTutorial.transform.Find("Text9B").GetComponent<Text>().text = Global.GetMessage((int)Localize.Message.Tutorial9);
 		if (Global.IsJP())
 		{
 			mTutorial.transform.Find("RawImage9J").gameObject.SetActive(true);
@@ -131,8 +131,8 @@ public class StageSelect : MonoBehaviour
 				charButton.SetText(""+n+"-"+s);
 				if( s == 1 )
 				{
-					// Only the first stage of a chapter shows a name, from messages 37 to 42.
-					charButton.SetNameText(Global.GetMessage(36+n));
+					// Only the first stage of a chapter shows a name, from NameSiropochi to NameMayuge.
+					charButton.SetNameText(Global.GetMessage((int)Localize.Message.NameShiba+n));
 				}
 				else
 				{

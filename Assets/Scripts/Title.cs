@@ -37,10 +37,10 @@ public class Title : MonoBehaviour
 		}
 		mTime = Random.Range(120, 180);
 
-		GameObject.Find("ButtonPlay").transform.Find("Text").GetComponent<Text>().text = Global.GetMessage( 1 );
-		GameObject.Find("ButtonVS").transform.Find("Text").GetComponent<Text>().text = Global.GetMessage( 2 );
-		GameObject.Find("ButtonConfig").transform.Find("Text").GetComponent<Text>().text = Global.GetMessage( 3 );
-		GameObject.Find("ButtonPolicy").transform.Find("Text").GetComponent<Text>().text = Global.GetMessage( 62 );
+		GameObject.Find("ButtonPlay").transform.Find("Text").GetComponent<Text>().text = Global.GetMessage( (int)Localize.Message.Play );
+		GameObject.Find("ButtonVS").transform.Find("Text").GetComponent<Text>().text = Global.GetMessage( (int)Localize.Message.Battle );
+		GameObject.Find("ButtonConfig").transform.Find("Text").GetComponent<Text>().text = Global.GetMessage( (int)Localize.Message.Config );
+		GameObject.Find("ButtonPolicy").transform.Find("Text").GetComponent<Text>().text = Global.GetMessage( (int)Localize.Message.Policy );
 
 		if (Global.IsJP())
 		{
