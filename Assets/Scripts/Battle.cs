@@ -338,7 +338,7 @@ public class Battle : MonoBehaviour
                             // waiting.
                             string seed = string.Empty + DateTime.Now.Millisecond;
                             int hashCode = seed.GetHashCode();
-                            mRandomSeed = (int)hashCode;
+                            mRandomSeed = hashCode;
                             Network.Instance.Send("BRS", string.Empty + hashCode);
                         }
                         mStep = Step.Next;

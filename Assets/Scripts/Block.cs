@@ -214,10 +214,10 @@ public class Block : MonoBehaviour
                     // The phase walks 0/6 to 6/6 over a 7-frame loop. For example, mTime 3 with tt
                     // 5 gives 8 % 7 = 1 and rate 1/6, so the offset is sin(60°) * 1.5 ≈ 1.30
                     // units.
-                    float rate = (float)((int)(mTime + tt) % 7) / 6.0f;
+                    float rate = ((int)(mTime + tt) % 7) / 6.0f;
                     // The constant turns degrees into radians. The shake stays within ±1.5 units,
                     // and rate 0 and 1 both give 0.
-                    float anglexx = (Mathf.Sin((float)(0.017453292f * rate * 360.0f))) *1.5f;
+                    float anglexx = Mathf.Sin(Mathf.Deg2Rad * rate * 360.0f) *1.5f;
                     SetOftX(anglexx);
                 }
                 else
@@ -230,7 +230,7 @@ public class Block : MonoBehaviour
                 case Step.Delete:
                         // The break effect runs from it 0 to 1 over 30 time units. At mTime 15 the
                         // pieces sit half a block out, at half scale and half alpha.
-                        float it = mTime / ((float)30.0f);
+                        float it = mTime / 30.0f;
 
                         mBreakImage[0].transform.localPosition = new Vector3(-Global.BlockSizeW*it, Global.BlockSizeH*it, 0);
                         mBreakImage[1].transform.localPosition = new Vector3(Global.BlockSizeW*it, Global.BlockSizeH*it, 0);

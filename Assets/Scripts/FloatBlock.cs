@@ -170,7 +170,7 @@ public class FloatBlock : MonoBehaviour
             block.SetSize(Global.BlockSizeW, Global.BlockSizeH);
             block.SetBlockType(Block.Type.None);
             block.SetFloatBlock(GetComponent<FloatBlock>());
-            block.Active(false); ;
+            block.Active(false);
         }
     }
 
@@ -409,7 +409,7 @@ public class FloatBlock : MonoBehaviour
             // 2.15, so a released piece eases into a column. For an even column count the grid is
             // shifted by half a block so the centres line up.
             float cal2 = cal + (Mathf.Round(cal) - cal) * 0.5f;
-            findX = cal2 * (float)Global.BlockSizeW;
+            findX = cal2 * Global.BlockSizeW;
 
             //偶数は列の境目を調整
             if (Global.GameBlockWNum % 2 == 0)

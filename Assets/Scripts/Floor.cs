@@ -676,7 +676,7 @@ public class Floor : MonoBehaviour
 	/// <param name="reverse">反転しているならtrue</param>
 	public float Block2PosY(int y0, bool reverse)
 	{
-		float pos = -(float)y0 * Global.BlockSizeH * (reverse ? -1f : 1f);
+		float pos = -y0 * Global.BlockSizeH * (reverse ? -1f : 1f);
 		// Row 0 is placed two rows below the delete zone line; a reversed floor flips both terms.
 		pos += (Global.DELETE_ZONE - 2) * Global.BlockSizeH * (reverse ? -1f : 1f);
 		return pos;
@@ -1292,8 +1292,7 @@ public class Floor : MonoBehaviour
 						ms.SetScore(bs_score);
 						ms.transform.SetParent(mEffectBase.transform);
 						ms.transform.localScale = Vector3.one;
-						Vector3 tt = GetBlock(i, j).transform.localPosition;
-						ms.transform.localPosition = tt;
+						ms.transform.localPosition = GetBlock(i, j).transform.localPosition;
 					}
 					delcount++;
 				}
@@ -1514,7 +1513,7 @@ public class Floor : MonoBehaviour
 			} else {
 				if (mTime <= TIME_ADD_LINE) {
 					// 上に持ち上げる
-					float gx = mTime / (float)TIME_ADD_LINE * Global.BlockSizeH * (mReverse ? -1 : 1);
+					float gx = mTime / TIME_ADD_LINE * Global.BlockSizeH * (mReverse ? -1 : 1);
 					mAddLineOftY = gx;
 					for (int j = 0; j < mHeight; j++) {
 						for (int i = 0; i < mWidth; i++) {
@@ -1705,8 +1704,7 @@ public class Floor : MonoBehaviour
 		Effect e = ((GameObject)Instantiate(Resources.Load("Objects/Effect"))).GetComponent<Effect>();
 		e.transform.SetParent(mEffectBase.transform);
 		e.Init(Effect.Type.Star, block);
-		Vector3 t = block.transform.localPosition;
-		e.transform.localPosition = t;
+		e.transform.localPosition = block.transform.localPosition;
 
 		// The extra effect appears only for chain clears after the first.
 		if (mChainCount > 0) {
@@ -1714,8 +1712,7 @@ public class Floor : MonoBehaviour
 			e = ((GameObject)Instantiate(Resources.Load("Objects/Effect"))).GetComponent<Effect>();
 			e.transform.SetParent(mEffectBase.transform);
 			e.Init(Effect.Type.Stardust, block);
-			t = block.transform.localPosition;
-			e.transform.localPosition = t;
+			e.transform.localPosition = block.transform.localPosition;
 		}
 
 		if (IsCom() && !Global.IsNetwork()) {
@@ -1729,8 +1726,7 @@ public class Floor : MonoBehaviour
 				ms.SetScore(min1);
 				ms.transform.SetParent(mEffectBase.transform);
 				ms.transform.localScale = Vector3.one;
-				Vector3 bt = block.transform.localPosition;
-				ms.transform.localPosition = bt;
+				ms.transform.localPosition = block.transform.localPosition;
 			}
 		}
 	}
@@ -1770,7 +1766,7 @@ public class Floor : MonoBehaviour
 					b.SetOftX(0);
 					// Per-frame fall speed that covers the gap in TIME_BLOCK_DROP frames. Example:
 					// a 2-cell gap moves 2/5 of a block height each frame.
-					b.OftYY = -(nulls * (Global.BlockSizeH) / (float)TIME_BLOCK_DROP) * (mReverse ? -1 : 1);
+					b.OftYY = -(nulls * Global.BlockSizeH / TIME_BLOCK_DROP) * (mReverse ? -1 : 1);
 					ret++;
 				}
 			}
@@ -1856,7 +1852,7 @@ public class Floor : MonoBehaviour
 			}
 		}
 		if (b) {
-			if ((int)b.GetBlockType() == (int)Block.Type.None) return false;
+			if (b.GetBlockType() == Block.Type.None) return false;
 			if (b.GetBlockType() == type) return true;
 		}
 		return false;

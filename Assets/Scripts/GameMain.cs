@@ -262,8 +262,8 @@ public class GameMain : MonoBehaviour
 
 		// Characters stand on the top filled block of column 0. The player is drawn 30 units lower
 		// than that block.
-		Vector2 pos = (Vector2)mFloor0.GetBlock (0, mFloor0.GetHeight () - mFloor0.GetLineCount (0)).transform.localPosition;
-		Vector2 pos2 = (Vector2)mFloor1.GetBlock (0, mFloor1.GetHeight () - mFloor1.GetLineCount (0)).transform.localPosition;
+		Vector2 pos = mFloor0.GetBlock (0, mFloor0.GetHeight () - mFloor0.GetLineCount (0)).transform.localPosition;
+		Vector2 pos2 = mFloor1.GetBlock (0, mFloor1.GetHeight () - mFloor1.GetLineCount (0)).transform.localPosition;
 		
 		p0.SetPos (new Vector2 (pos.x,pos.y-30.0f));
 		p1.SetPos (new Vector2 (pos2.x,pos2.y));
@@ -296,8 +296,8 @@ public class GameMain : MonoBehaviour
 			mBalloon0.SetActive(true);
 			mBalloon1.SetActive(true);
 			int num = Global.SettingStage / 3;
-			mBalloon0.transform.Find("Text").GetComponent<Text>().text = Global.GetMessage((int)(serif0[num]));
-			mBalloon1.transform.Find("Text").GetComponent<Text>().text = Global.GetMessage((int)(serif1[num]));
+			mBalloon0.transform.Find("Text").GetComponent<Text>().text = Global.GetMessage((int)serif0[num]);
+			mBalloon1.transform.Find("Text").GetComponent<Text>().text = Global.GetMessage((int)serif1[num]);
 			mBalloon0.transform.localPosition = new Vector3(pos.x + 300,pos.y - 20,0);
 			mBalloon1.transform.localPosition = new Vector3(pos2.x - 200,pos2.y + 20,0);
 		}

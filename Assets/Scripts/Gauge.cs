@@ -108,7 +108,7 @@ public class Gauge : MonoBehaviour
 				}
 			}
 
-			int max = (int) (mNum);
+			int max = mNum;
 			int i;
 			for (i = 0; i < max; i++) {
 				GaugeItem	script = mItems[i].GetComponent<GaugeItem>();

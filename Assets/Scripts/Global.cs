@@ -147,7 +147,7 @@ public class Global : SingletonMonoBehaviour<Global>
     {
         float dt = Time.deltaTime;
 
-        float cmp = dt / (1f / (float)FPS);
+        float cmp = dt / (1f / FPS);
         if (cmp > 2f)
         {
             cmp = 2f;

@@ -77,7 +77,7 @@ public class Introduction : MonoBehaviour
             } else {
                 // Locked characters show a shadow image offset by CHARBUTTON_SHADOW_TOP and ignore
                 // taps.
-                charBtnObj.SetImageType ((i + CharButton.CHARBUTTON_SHADOW_TOP));
+                charBtnObj.SetImageType (i + CharButton.CHARBUTTON_SHADOW_TOP);
                 charBtnObj.SetKeyActive (true);
                 charBtnObj.SetNormalColor (CharButton.COLOR_LOCK);
                 charBtnObj.SetRaycastActive (false);

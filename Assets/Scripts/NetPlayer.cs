@@ -287,8 +287,7 @@ public class NetPlayer : NetworkBehaviour
 
     public override bool OnSerialize(NetworkWriter writer, bool forceAll)
     {
-        bool retVal = default(bool);
-        return retVal;
+        return false;
     }
 
     public override void OnDeserialize(NetworkReader reader, bool initialState)

@@ -158,19 +158,14 @@ public class Network : SingletonMonoBehaviour<Network>
 
     public bool IsConnect()
     {
-        bool flg = false;
-
-        flg = mIsConnect;
-
-        return flg;
+        return mIsConnect;
     }
 
     public void Send(string command, string data)
     {
-        string str = string.Empty;
         // Message format is an 8-digit send number, a 3-character command, then data; send number
         // 5 with "GSN" and "ab" gives "00000005GSNab".
-        str = string.Empty + mSendNumber.ToString("D8") + command + data;
+        string str = mSendNumber.ToString("D8") + command + data;
 
         if (mLocalObject != null)
         {
@@ -332,7 +327,6 @@ public class Network : SingletonMonoBehaviour<Network>
             mIsHost = false;
         }
         // Queued data is cleared even when nothing was started.
-        mReceiveBuffer.Clear();
         mReceiveBuffer.Clear();
         mIsServer = false;
     }
