@@ -217,8 +217,8 @@ public class Block : MonoBehaviour
                     float rate = ((int)(mTime + tt) % 7) / 6.0f;
                     // The constant turns degrees into radians. The shake stays within ±1.5 units,
                     // and rate 0 and 1 both give 0.
-                    float anglexx = Mathf.Sin(Mathf.Deg2Rad * rate * 360.0f) *1.5f;
-                    SetOftX(anglexx);
+                    float shakeX = Mathf.Sin(Mathf.Deg2Rad * rate * 360.0f) *1.5f;
+                    SetOftX(shakeX);
                 }
                 else
                 {

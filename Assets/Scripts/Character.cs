@@ -291,13 +291,13 @@ public class Character : MonoBehaviour
 		    	if ( flg == true ) {
 		    		// This toggles the hurry sprite every 15 frames of mTime. For example, mTime
 		    		// 0–14 shows the first frame and 15–29 the second.
-		    		bool item = (((int)mTime / 15)%2==0)?true:false;
+		    		bool firstSprite = (((int)mTime / 15)%2==0)?true:false;
 					// Directions 0 (down) and 2 (left) use hurry sprites 0/1, and 1 (up) and 3
 					// (right) use 2/3.
 					if ( mDir == 0 || mDir == 2 ) {
-						mHurryImage.sprite = mHurrySprite[item?0:1];
+						mHurryImage.sprite = mHurrySprite[firstSprite?0:1];
 					} else {
-						mHurryImage.sprite = mHurrySprite[item?2:3];
+						mHurryImage.sprite = mHurrySprite[firstSprite?2:3];
 					}
 					AnimSpeed ( 2.0f );
 					mHurryImage.enabled = true;

@@ -233,7 +233,7 @@ public class FloatBlock : MonoBehaviour
             return isFix;
         }
 
-        bool isNoAnp = false;
+        bool isContact = false;
 
         // 成功するまでやり直す
         for (int i = 5; i > 0; --i)
@@ -241,7 +241,7 @@ public class FloatBlock : MonoBehaviour
             mRetry = false;
             // Contact from any of the passes counts, so a contact in an early pass is not lost
             // when a later pass reports none.
-            isNoAnp |= MoveUpdate();
+            isContact |= MoveUpdate();
 
             // 成功したので先に進む
             if (!mRetry)
@@ -256,13 +256,13 @@ public class FloatBlock : MonoBehaviour
             // 時間切れ送信
             // A fix also sends the final position first, so the receiver places the piece where
             // the sender placed it.
-            if (mNetSendTime >= 3 || isNoAnp)
+            if (mNetSendTime >= 3 || isContact)
             {
                 SingletonMonoBehaviour<Network>.Instance.Send("GFD", "" + mPos.x.ToString(CultureInfo.InvariantCulture) + "," + mPos.y.ToString(CultureInfo.InvariantCulture));
                 mNetSendTime = 0;
             }
 
-            if (isNoAnp)
+            if (isContact)
             {
                 SingletonMonoBehaviour<Network>.Instance.Send("GFF", "");
             }
@@ -277,7 +277,7 @@ public class FloatBlock : MonoBehaviour
         mNowClickOld = mNowClick;
         mNowClick = null;
 
-        return isNoAnp;
+        return isContact;
     }
 
 

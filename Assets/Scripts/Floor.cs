@@ -1264,11 +1264,11 @@ public class Floor : MonoBehaviour
 				ret = BlockDeleteCheck();
 				if (ret > 0) {
 					// 消去するブロックがあった
-					int ff = mChainCount + 1;
-					if (ff < 1) ff = 1;
+					int breakNo = mChainCount + 1;
+					if (breakNo < 1) breakNo = 1;
 					// The sound name index is clamped to break1..break6.
-					if (ff > 6) ff = 6;
-					SingletonMonoBehaviour<Global>.Instance.SEPlay("break" + ff);
+					if (breakNo > 6) breakNo = 6;
+					SingletonMonoBehaviour<Global>.Instance.SEPlay("break" + breakNo);
 					mChainCount++;	// 始めのだけだったら1から
 					mStep1 = Step1.Delete;
 					mTime = 0;
@@ -1438,10 +1438,10 @@ public class Floor : MonoBehaviour
 				ret = BlockDeleteCheck();
 				if (ret > 0) {
 					// 消去するブロックがあった
-					int ff = mChainCount + 1;
-					if (ff < 1) ff = 1;
-					if (ff > 6) ff = 6;
-					SingletonMonoBehaviour<Global>.Instance.SEPlay("break" + ff);
+					int breakNo = mChainCount + 1;
+					if (breakNo < 1) breakNo = 1;
+					if (breakNo > 6) breakNo = 6;
+					SingletonMonoBehaviour<Global>.Instance.SEPlay("break" + breakNo);
 					mChainCount++;
 					for (int i = 0; i < mWidth; i++) {
 						int cnt = 0;
@@ -1491,10 +1491,10 @@ public class Floor : MonoBehaviour
 				ret = BlockDeleteCheck();
 				if (ret > 0) {
 					// 消去するブロックがあった
-					int ff = mChainCount + 1;
-					if (ff < 1) ff = 1;
-					if (ff > 6) ff = 6;
-					SingletonMonoBehaviour<Global>.Instance.SEPlay("break" + ff);
+					int breakNo = mChainCount + 1;
+					if (breakNo < 1) breakNo = 1;
+					if (breakNo > 6) breakNo = 6;
+					SingletonMonoBehaviour<Global>.Instance.SEPlay("break" + breakNo);
 					mChainCount++;
 					mStep1 = Step1.Delete;
 					mTime = 0;
@@ -1635,14 +1635,14 @@ public class Floor : MonoBehaviour
 			}
 		}
 		int cnt;
-		int nnn = 0;
+		int delcount = 0;
 		for (i = 0; i < mWidth; i++) {
 			cnt = 0;
 			for (j = 0; j < mHeight; j++) {
 				Block b = GetBlock(i, j);
 				if (!b.IsNone()) {
 					if (b.IsDeleteImmiedate()) {
-						nnn++;
+						delcount++;
 					}else {
 						cnt++;
 						if (b.IsCheck()) {
@@ -1654,7 +1654,7 @@ public class Floor : MonoBehaviour
 			// Line counts count only blocks that are not deleting immediately.
 			mLineCount[i] = cnt;
 		}
-		return nnn;
+		return delcount;
 	}
 
 	/// <summary>
@@ -1718,12 +1718,12 @@ public class Floor : MonoBehaviour
 		if (IsCom() && !Global.IsNetwork()) {
 			// COM scoring grows with the chain: 100 for the first clear, 200 for the next, and so
 			// on.
-			int min1 = 100 * (mChainCount + 1);		// 初めの消したブロックが1連鎖
-			Global.Score += min1;
+			int score = 100 * (mChainCount + 1);		// 初めの消したブロックが1連鎖
+			Global.Score += score;
 			if (!Global.IsNetwork() && mReverse) {
 				// ネットワーク対戦時にはここで加算しない
 				MiniScore ms = ((GameObject)(Instantiate(Resources.Load("Objects/MiniScore")))).GetComponent<MiniScore>();
-				ms.SetScore(min1);
+				ms.SetScore(score);
 				ms.transform.SetParent(mEffectBase.transform);
 				ms.transform.localScale = Vector3.one;
 				ms.transform.localPosition = block.transform.localPosition;
