@@ -213,7 +213,7 @@ public class NetPlayer : NetworkBehaviour
         // id, then the string; the hash must match the one registered in the static constructor.
         NetworkWriter writer = new NetworkWriter();
         writer.Write((short)0);
-        writer.Write((short)(MsgType.Command));
+        writer.Write(MsgType.Command);
         writer.WritePackedUInt32((uint)kCmdCmdCommand);
         writer.Write(GetComponent<NetworkIdentity>().netId);
         writer.Write(command);
@@ -237,7 +237,7 @@ public class NetPlayer : NetworkBehaviour
 
         NetworkWriter writer = new NetworkWriter();
         writer.Write((short)0);
-        writer.Write((short)(MsgType.Command));
+        writer.Write(MsgType.Command);
         writer.WritePackedUInt32((uint)kCmdCmdCommand1);
         writer.Write(GetComponent<NetworkIdentity>().netId);
         writer.Write(command);
@@ -265,7 +265,7 @@ public class NetPlayer : NetworkBehaviour
 
         NetworkWriter writer = new NetworkWriter();
         writer.Write((short)0);
-        writer.Write((short)MsgType.Rpc);
+        writer.Write(MsgType.Rpc);
         writer.WritePackedUInt32((uint)kRpcRpcCommand);
         writer.Write(GetComponent<NetworkIdentity>().netId);
         writer.Write(command);
